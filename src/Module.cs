@@ -100,7 +100,10 @@ unsafe partial class Module
 	[DllImport("winmm.dll") ]public  unsafe static extern uint  mmioSetInfo ( HMMIO__* p0 ,_MMIOINFO* p1 ,uint p2)                                            ;
 	[DllImport("winmm.dll") ]public  unsafe static extern uint  mmioAdvance ( HMMIO__* p0 ,_MMIOINFO* p1 ,uint p2)                                            ;
 	[DllImport("winmm.dll") ]public  unsafe static extern uint  mmioGetInfo ( HMMIO__* p0 ,_MMIOINFO* p1 ,uint p2)                                            ;
-	[DllImport("kernel32.dll") ]public static extern uint  _WinMainCRTStartup ()                                                                               ;
+	public static uint  _WinMainCRTStartup ()
+	{
+		return (uint)WinMain( null, null, null, 1 );
+	}
 
 	public static float atan2f ( float  _X , float  _Y)
 	{
