@@ -105,39 +105,29 @@ unsafe partial class Module
 		return (uint)WinMain( null, null, null, 1 );
 	}
 
-	public static float atan2f ( float  _X , float  _Y)
+	public static float atan2f ( float  _Y , float  _X)
 	{
-		float nRet = default(float);
-		nRet = (float)(atan2((double)( _X ),(double)( _Y )));
-		return nRet;
+		return (float)atan2((double)_Y, (double)_X);
 	}
 
 	public static float sqrtf ( float  _X)
 	{
-		float nRet = default(float);
-		nRet = (float)(sqrt((double)( _X )));
-		return nRet;
+		return (float)sqrt((double)_X);
 	}
 
 	public static int  abs ( int  _X)
 	{
-		int nRet = default(int);
-		nRet = labs( _X );
-		return nRet;
+		return labs( _X );
 	}
 
 	public static float  atan2 ( float  _Y , float  _X)
 	{
-		float nRet = default(float);
-		nRet = atan2f( _Y ,  _X );
-		return nRet ;
+		return atan2f( _Y ,  _X );
 	}
 
 	public static float  sqrt (float  _X)
 	{
-		float nRet = default(float);
-		nRet = sqrtf( _X );
-		return nRet ;
+		return sqrtf( _X );
 	}
 
 	public static int 	Hit(int x, int y, int w, int h, int x2, int y2, int w2, int h2){
