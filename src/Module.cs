@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Reflection;
 
 [System.Security.SuppressUnmanagedCodeSecurity]
 unsafe partial class Module
@@ -270,8 +269,7 @@ unsafe partial class Module
 
 	public static int CWaveSoundRead_Read(CWaveSoundRead* This, uint nSizeToRead, byte* pbData, uint* pnSizeRead )
 	{
-		int hr = WaveReadFile( This->m_hmmio, nSizeToRead ,pbData, &This->m_ck ,pnSizeRead );
-		return hr;
+		return WaveReadFile( This->m_hmmio, nSizeToRead ,pbData, &This->m_ck ,pnSizeRead );
 	}
 
 	public static int CWaveSoundRead_Close(CWaveSoundRead* This)
