@@ -9,6 +9,7 @@ using Xunit;
 public unsafe class ModuleTests
 {
 	const uint WM_KEYDOWN = 0x0100;
+	const uint VK_TAB = 0x09;
 	const int E_FAIL = unchecked((int)0x80004005);
 
 	// Runs the built program with the given keys on its standard input; returns its exit code.
@@ -34,13 +35,13 @@ public unsafe class ModuleTests
 	{
 		Module.pause = 0;
 		Module.StartTime = 0;
-		Assert.Equal(0, Module.WndFunc(null, WM_KEYDOWN, 0x09, 0));
+		Assert.Equal(0, Module.WndFunc(null, WM_KEYDOWN, VK_TAB, 0));
 		Assert.Equal(1, Module.pause);
 		Assert.InRange(Module.timeGetTime() - Module.gv, 0u, 50u);
 		Module.WndFunc(null, WM_KEYDOWN, 'A', 0);
 		Assert.Equal(1, Module.pause);
 		Thread.Sleep(200);
-		Module.WndFunc(null, WM_KEYDOWN, 0x09, 0);
+		Module.WndFunc(null, WM_KEYDOWN, VK_TAB, 0);
 		Assert.Equal(0, Module.pause);
 		Assert.InRange(Module.StartTime, 200u, 400u);
 	}
